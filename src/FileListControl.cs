@@ -218,8 +218,8 @@ namespace Embedded
         }
 
         /// <summary>
-        /// Column 2 gets done in kilobytes and column 3 gets done divided by total, both to two
-        /// places; e.g. done 2048 and total 4096 give "2.00 kb" and "0.50 %".
+        /// Column 2 gets done in kilobytes and column 3 gets done as a percent of total, both to two
+        /// places; e.g. done 2048 and total 4096 give "2.00 kb" and "50.00 %".
         /// </summary>
         public void UpdateItemProgress(string path, long done, long total)
         {
@@ -227,7 +227,7 @@ namespace Embedded
             {
                 GLItem item = this.itemsByPath[path];
                 item.SubItems[2].Text = String.Format("{0:0.00} kb", (done )/ (double)1024);
-                item.SubItems[3].Text = String.Format("{0:0.00} %", (done )/ (double)total);
+                item.SubItems[3].Text = String.Format("{0:0.00} %", (done * 100)/ (double)total);
                 // Red text flags done beyond total or done of zero; the bar is set full in both
                 // cases.
                 if ((done > total) || (done == 0L))
