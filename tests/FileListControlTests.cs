@@ -64,6 +64,24 @@ namespace Tests
             return (ProgressBar) list.Items[row].SubItems[4].Control;
         }
 
+        [Fact]
+        public void ExampleOpensAWindowWithTheFiveColumnsAndARowPerPath()
+        {
+            string file = MakeFile("a", 1);
+            FileListControl shown = null;
+            EventHandler idle = null;
+            idle = (sender, e) =>
+            {
+                Application.Idle -= idle;
+                shown = (FileListControl) Application.OpenForms[0].Controls[0];
+                Application.OpenForms[0].Close();
+            };
+            Application.Idle += idle;
+            Assembly.Load("Example").GetType("Example.Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { new[] { file, root } });
+            Assert.Equal(5, shown.Columns.Count);
+            Assert.Equal(new[] { "a", root }, shown.Items.Select(item => item.Text));
+        }
+
         [Theory]
         [InlineData(1024, "2 files, 2 KB")]
         [InlineData(0x1C0000, "2 files, 3.5 MB")]
