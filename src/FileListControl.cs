@@ -269,6 +269,7 @@ namespace Embedded
             {
                 GLItem oldItem = this.itemsByPath[path];
                 base.Items.Remove(oldItem);
+                this.itemsByPath.Remove(path);
             }
             base.Invalidate();
         }
@@ -297,9 +298,9 @@ namespace Embedded
         {
             base.Items.SortBy<double>(delegate (GLItem sortItem) {
                 string text = sortItem.SubItems[(int) column].Text;
-                if (string.IsNullOrEmpty(text))
+                if (string.IsNullOrEmpty(text) || !numberPattern.IsMatch(text))
                 {
-                    // Empty cells sort as zero.
+                    // Empty cells and cells with no digits, such as a status text, sort as zero.
                     return 0.0;
                 }
                 // Only the first number counts, so "12 files, 3.5 MB" sorts as 12.

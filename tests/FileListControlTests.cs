@@ -210,8 +210,8 @@ namespace Tests
             {
                 list.AddPath(path);
             }
-            list.SetItemProgress(c, 90, "");
-            list.SetItemProgress(two, 10, "");
+            list.SetItemProgress(c, 90, "sending");
+            list.SetItemProgress(two, 10, "20 %");
             Click(1, -1);
             Assert.Equal(new[] { "c", "b", two }, Column(0));
             Click(1, -1);
@@ -223,6 +223,8 @@ namespace Tests
             Click(0, -1);
             Assert.Equal(new[] { two, "b", "c" }, Column(0));
             Click(0, -1);
+            Assert.Equal(new[] { "c", "b", two }, Column(0));
+            Click(3, -1);
             Assert.Equal(new[] { "c", "b", two }, Column(0));
         }
     }
