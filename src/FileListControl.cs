@@ -64,7 +64,6 @@ namespace Embedded
                 GLItem item = new GLItem(this) {
                     Text = path
                 };
-                GLItem item2 = item;
                 // An empty folder still gets a row, but its count and size cell is left unset.
                 if (strArray2.Length >= 1)
                 {
@@ -84,17 +83,15 @@ namespace Embedded
                             // 1,048,576 and shows 3.5 MB.
                             if (bytes > 0x40000000L)
                             {
-                                int num4 = 0x40000000;
-                                item2.SubItems[1].Text = num + " files, " + Math.Round(bytes * 1d / num4, 2) + " GB";
+                                item.SubItems[1].Text = num + " files, " + Math.Round((double) bytes / 0x40000000, 2) + " GB";
                             }
                             else if (bytes > 0x100000L)
                             {
-                                int num5 = 0x100000;
-                                item2.SubItems[1].Text = num + " files, " + Math.Round(bytes * 1d / num5, 2) + " MB";
+                                item.SubItems[1].Text = num + " files, " + Math.Round((double) bytes / 0x100000, 2) + " MB";
                             }
                             else
                             {
-                                item2.SubItems[1].Text = num + " files, " + Math.Round(bytes * 1d / 1024d, 2) + " KB";
+                                item.SubItems[1].Text = num + " files, " + Math.Round((double) bytes / 1024, 2) + " KB";
                             }
                         }
                         catch
@@ -103,19 +100,18 @@ namespace Embedded
                     }
                 }
                 // The Tag keeps the full path, which is what SelectedPaths returns.
-                item2.Tag = path;
-                ProgressBar bar2 = new ProgressBar {
+                item.Tag = path;
+                ProgressBar bar = new ProgressBar {
                     Minimum = 0,
                     Maximum = 100,
                     Step = 1,
                     Name = string.Format("pb_{0}", path)
                 };
-                ProgressBar bar = bar2;
                 // Column 4 holds the bar; the status methods and the progress sort cast it back to
                 // ProgressBar, so they rely on each row having one.
-                item2.SubItems[4].Control = bar;
-                int index = base.Items.Add(item2);
-                this.itemsByPath[path] = item2;
+                item.SubItems[4].Control = bar;
+                base.Items.Add(item);
+                this.itemsByPath[path] = item;
                 base.Invalidate();
             }
             else
@@ -123,36 +119,32 @@ namespace Embedded
                 FileInfo info2 = new FileInfo(path);
                 if (info2.Exists)
                 {
-                    GLItem item5 = new GLItem(this) {
+                    GLItem item3 = new GLItem(this) {
                         Text = info2.Name
                     };
-                    GLItem item3 = item5;
                     // Same thresholds as for folders, with the count fixed at one.
                     if (info2.Length > 0x40000000L)
                     {
-                        int num6 = 0x40000000;
-                        item3.SubItems[1].Text = "1 files, " + Math.Round(info2.Length * 1d / num6, 2) + " GB";
+                        item3.SubItems[1].Text = "1 files, " + Math.Round((double) info2.Length / 0x40000000, 2) + " GB";
                     }
                     else if (info2.Length > 0x100000L)
                     {
-                        int num7 = 0x100000;
-                        item3.SubItems[1].Text = "1 files, " + Math.Round(info2.Length * 1d / num7, 2) + " MB";
+                        item3.SubItems[1].Text = "1 files, " + Math.Round((double) info2.Length / 0x100000, 2) + " MB";
                     }
                     else
                     {
-                        item3.SubItems[1].Text = "1 files, " + Math.Round(info2.Length * 1d / 1024d, 2) + " KB";
+                        item3.SubItems[1].Text = "1 files, " + Math.Round((double) info2.Length / 1024, 2) + " KB";
                     }
                     // The row shows only the file name, but the Tag and the dictionary key use the
                     // full path as given.
                     item3.Tag = path;
-                    ProgressBar bar4 = new ProgressBar {
+                    ProgressBar bar = new ProgressBar {
                         Minimum = 0,
                         Maximum = 100,
                         Step = 1,
                         Name = string.Format("pb_{0}", info2.Name)
                     };
-                    ProgressBar bar3 = bar4;
-                    item3.SubItems[4].Control = bar3;
+                    item3.SubItems[4].Control = bar;
                     base.Items.Add(item3);
                     this.itemsByPath[path] = item3;
                     base.Invalidate();
@@ -226,8 +218,8 @@ namespace Embedded
             if (this.itemsByPath.ContainsKey(path))
             {
                 GLItem item = this.itemsByPath[path];
-                item.SubItems[2].Text = String.Format("{0:0.00} kb", (done )/ (double)1024);
-                item.SubItems[3].Text = String.Format("{0:0.00} %", (done * 100)/ (double)total);
+                item.SubItems[2].Text = String.Format("{0:0.00} kb", (double) done / 1024);
+                item.SubItems[3].Text = String.Format("{0:0.00} %", (double) (done * 100) / total);
                 // Red text flags done beyond total or done of zero; the bar is set full in both
                 // cases.
                 if ((done > total) || (done == 0L))
@@ -283,13 +275,12 @@ namespace Embedded
         {
             foreach (GLItem item in base.Items)
             {
-                GLItem item2 = item;
-                item2.ForeColor = Color.Black;
-                if (item2.SubItems.Count > 2)
+                item.ForeColor = Color.Black;
+                if (item.SubItems.Count > 2)
                 {
-                    item2.SubItems[2].Text = "";
-                    item2.SubItems[3].Text = "";
-                    ((ProgressBar) item2.SubItems[4].Control).Value = 0;
+                    item.SubItems[2].Text = "";
+                    item.SubItems[3].Text = "";
+                    ((ProgressBar) item.SubItems[4].Control).Value = 0;
                 }
             }
         }
