@@ -273,14 +273,14 @@ namespace Embedded
         /// </summary>
         public void ResetItemStyles()
         {
-            foreach (GLItem item in base.Items)
+            foreach (GLItem item2 in base.Items)
             {
-                item.ForeColor = Color.Black;
-                if (item.SubItems.Count > 2)
+                item2.ForeColor = Color.Black;
+                if (item2.SubItems.Count > 2)
                 {
-                    item.SubItems[2].Text = "";
-                    item.SubItems[3].Text = "";
-                    ((ProgressBar) item.SubItems[4].Control).Value = 0;
+                    item2.SubItems[2].Text = "";
+                    item2.SubItems[3].Text = "";
+                    ((ProgressBar) item2.SubItems[4].Control).Value = 0;
                 }
             }
         }
