@@ -180,8 +180,8 @@ namespace Embedded
             switch (c)
             {
                 case SortColumn.FileCount:
-                case SortColumn.SizeKilobytes:
-                case SortColumn.SizeMegabytes:
+                case SortColumn.Done:
+                case SortColumn.Status:
                     this.SortNumeric(c, column.SortState);
                     return;
 
@@ -353,8 +353,8 @@ namespace Embedded
         {
             Name = 0,
             FileCount = 1,
-            SizeKilobytes = 2,
-            SizeMegabytes = 3,
+            Done = 2,
+            Status = 3,
             Progress = 4
         }
     }
