@@ -1,6 +1,6 @@
 /*
- * One test for each job of FileListControl, used as a host uses it (five columns), on files and
- * folders made in a temporary folder, then the branches those jobs rest on.
+ * One test for each thing FileListControl does, used as a host uses it (five columns), on files and
+ * folders made in a temporary folder, then the branches those rest on.
  */
 namespace Tests
 {
